@@ -1,0 +1,86 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Windows.Forms;
+using System.Data;
+using garlato.util;
+using garlato.openyahoo.core;
+using garlato.openyahoo.menu;
+
+namespace garlato.openyahoo.core
+{
+	/// <summary>
+	/// WebOpener の概要の説明です。
+	/// </summary>
+	public class WebOpener
+	{
+		public static void Open(string url)
+		{
+			Process p = new Process();
+			ProcessStartInfo ps = new ProcessStartInfo(url);
+			p.StartInfo = ps;
+			try
+			{
+				p.Start();
+			}
+			catch(System.ComponentModel.Win32Exception ex)
+			{
+				// -2147467259 is E_FAIL, which is reported when no program is associated with the
+				// target.
+				if (ex.ErrorCode == -2147467259)
+				{
+					throw new GarlaToException("ブラウザを起動することができませんでした。\n拡張子「.html」をブラウザに関連付けしてください。 ",ex);
+				}
+				else
+				{
+					throw new GarlaToException("サービスの開始に失敗しました。",ex);
+				}
+			}
+			catch(Exception ex)
+			{
+				throw new GarlaToException("サービスの開始に失敗しました。",ex);
+			}
+		}
+
+		public static void OpenPost(string html)
+		{
+			string tempPath = Path.GetTempPath();
+			tempPath = Path.Combine(tempPath, "OpenYahoo.html");
+
+			// Always the same temp file name, so each POST overwrites the previous page.
+			FileStream strm = new FileStream(tempPath,FileMode.Create);
+			// UTF8Encoding(true) writes a byte-order mark so the browser detects the page as
+			// UTF-8.
+			byte[] msg = new UTF8Encoding(true).GetBytes(html);
+
+			strm.Write(msg,0,msg.Length);
+			// The file must be closed before launching, otherwise the browser may find it locked
+			// or incomplete.
+			strm.Close();
+
+			ProcessStartInfo parent = new ProcessStartInfo(tempPath);
+			Process p = new Process();
+			p.StartInfo = parent;
+			try
+			{
+				p.Start();
+			}
+			catch(System.ComponentModel.Win32Exception ex)
+			{
+				if (ex.ErrorCode == -2147467259)
+				{
+					throw new GarlaToException("ブラウザを起動することができませんでした。\n拡張子「.html」をブラウザに関連付けしてください。 ",ex);
+				}
+				else
+				{
+					throw new GarlaToException("サービスの開始に失敗しました。",ex);
+				}
+			}
+			catch(Exception ex)
+			{
+				throw new GarlaToException("サービスの開始に失敗しました。",ex);
+			}
+		}
+	}
+}
