@@ -158,7 +158,7 @@ namespace garlato.openyahoo.core
 						else if(passNode != null)
 						{
 							url.Append(passNode.InnerText);
-							url.Append("={0}");
+							url.Append("={1}");
 						}
 						item.url = url.ToString();
 					}

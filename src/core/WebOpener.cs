@@ -50,10 +50,12 @@ namespace garlato.openyahoo.core
 
 			// Always the same temp file name, so each POST overwrites the previous page.
 			FileStream strm = new FileStream(tempPath,FileMode.Create);
-			// UTF8Encoding(true) writes a byte-order mark so the browser detects the page as
-			// UTF-8.
+			// The UTF-8 byte-order mark goes first so the browser detects the page as UTF-8;
+			// GetBytes itself never writes it.
+			byte[] bom = new UTF8Encoding(true).GetPreamble();
 			byte[] msg = new UTF8Encoding(true).GetBytes(html);
 
+			strm.Write(bom,0,bom.Length);
 			strm.Write(msg,0,msg.Length);
 			// The file must be closed before launching, otherwise the browser may find it locked
 			// or incomplete.

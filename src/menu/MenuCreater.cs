@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Net;
+using garlato.util;
 using garlato.openyahoo.core;
 using garlato.openyahoo.menu;
 
@@ -63,7 +64,6 @@ namespace garlato.openyahoo.menu
 
 			// The account list is read twice; both calls decrypt the registry value independently.
 			ArrayList users = AccountAccess.GetUserAccount();
-			AccountInfo account = AccountAccess.DefaultAccountGetReg();
 
 			ArrayList userAccounts = AccountAccess.GetUserAccount();
 			// If the stored default is not in the list, the first account becomes the default.
@@ -75,6 +75,7 @@ namespace garlato.openyahoo.menu
 					AccountAccess.DefaultAccountSetReg((AccountInfo)userAccounts[0]);
 				}
 			}
+			AccountInfo account = AccountAccess.DefaultAccountGetReg();
 
 			//選択すべきユーザメニュー
 			for(int i = 0;i < users.Count;i++)
@@ -171,8 +172,6 @@ namespace garlato.openyahoo.menu
 			try
 			{
 				ServiceMenu menu = sender as ServiceMenu;
-				// activeAccount can be unset when no accounts exist, so the account access below
-				// throws and hits the generic handler, which exits the thread.
 				AccountInfo account = mainForm.activeAccount;
 				if (menu.Method == enumMethod.GET)
 				{
