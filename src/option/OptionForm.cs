@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Data;
 using System.Drawing;
-using System.ComponentModel;
 using System.Windows.Forms;
 using garlato.openyahoo.core;
 
