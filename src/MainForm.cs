@@ -27,10 +27,11 @@ namespace garlato.openyahoo
 
 		protected override void Dispose( bool disposing )
 		{
-			// トレイアイコンを消す
+			// トレイアイコンと、POSTの一時ページを消す
 			if( disposing )
 			{
 				notifyIcon.Dispose();
+				WebOpener.DeletePost();
 			}
 			base.Dispose( disposing );
 		}

@@ -50,8 +50,8 @@ namespace garlato.openyahoo.tests
 		public void DefaultAccountRoundTripsAndIsEmptyWhenNoneStored()
 		{
 			Assert.Equal(new AccountInfo(), AccountAccess.DefaultAccountGetReg());
-			AccountAccess.DefaultAccountSetReg(Account("花子", "p2"));
-			Assert.Equal(Account("花子", "p2"), AccountAccess.DefaultAccountGetReg());
+			AccountAccess.DefaultAccountSetReg(Account("花$子", "p$2"));
+			Assert.Equal(Account("花$子", "p$2"), AccountAccess.DefaultAccountGetReg());
 		}
 
 		[Theory]
@@ -114,7 +114,7 @@ namespace garlato.openyahoo.tests
 		}
 
 		[Fact]
-		public void OpenPostWritesUtf8PageWithByteOrderMark()
+		public void OpenPostWritesUtf8PageWithByteOrderMarkThatExitDeletes()
 		{
 			string page = Path.Combine(Path.GetTempPath(), "OpenYahoo.html");
 			File.Delete(page);
@@ -127,6 +127,8 @@ namespace garlato.openyahoo.tests
 				// Mono 6.8 cannot hand the page to a browser (README).
 			}
 			Assert.Equal(new UTF8Encoding(true).GetPreamble().Concat(Encoding.UTF8.GetBytes("<p>花子</p>")), File.ReadAllBytes(page));
+			new MainForm().Dispose();
+			Assert.False(File.Exists(page));
 		}
 	}
 }

@@ -129,10 +129,10 @@ namespace garlato.openyahoo.core
 			TextReader txtReader = new StreamReader(strm);
 			string encString = txtReader.ReadToEnd();
 			AccountInfo account = new AccountInfo();
-			// Stored as "user$password", so a '$' inside the user name shifts the split and the
-			// wrong fields are read.
-			string[] strarr = (Encryption.Decrypt(encString)).Split('$');
-			account.UserName = strarr[0];
+			// Stored as "user$password" with the user name URL-escaped, so the first '$' splits
+			// them even when either contains '$'.
+			string[] strarr = (Encryption.Decrypt(encString)).Split(new char[] {'$'}, 2);
+			account.UserName = Uri.UnescapeDataString(strarr[0]);
 			account.Password = strarr[1];
 			return account;
 		}
@@ -147,7 +147,7 @@ namespace garlato.openyahoo.core
 			byte[] dist;
 
 			// The '$' separator must match the Split in DefaultAccountGetReg.
-			encryptStr = Encryption.Encrypt(account.UserName + '$' + account.Password);
+			encryptStr = Encryption.Encrypt(Uri.EscapeDataString(account.UserName) + '$' + account.Password);
 			dist = Encoding.Default.GetBytes(encryptStr);
 			HandlingRegistry.Write("HKEY_CURRENT_USER\\Software\\GarlaTo\\Open Yahoo", "DefaultAccount", dist);
 		}

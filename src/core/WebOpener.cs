@@ -26,9 +26,9 @@ namespace garlato.openyahoo.core
 			}
 			catch(System.ComponentModel.Win32Exception ex)
 			{
-				// -2147467259 is E_FAIL, which is reported when no program is associated with the
-				// target.
-				if (ex.ErrorCode == -2147467259)
+				// 1155 is ERROR_NO_ASSOCIATION, which is reported when no program is associated with
+				// the target; ErrorCode is always E_FAIL, so the Win32 code is in NativeErrorCode.
+				if (ex.NativeErrorCode == 1155)
 				{
 					throw new GarlaToException("ブラウザを起動することができませんでした。\n拡張子「.html」をブラウザに関連付けしてください。 ",ex);
 				}
@@ -48,7 +48,8 @@ namespace garlato.openyahoo.core
 			string tempPath = Path.GetTempPath();
 			tempPath = Path.Combine(tempPath, "OpenYahoo.html");
 
-			// Always the same temp file name, so each POST overwrites the previous page.
+			// Always the same temp file name, so each POST overwrites the previous page;
+			// DeletePost removes it when the program ends.
 			FileStream strm = new FileStream(tempPath,FileMode.Create);
 			// The UTF-8 byte-order mark goes first so the browser detects the page as UTF-8;
 			// GetBytes itself never writes it.
@@ -70,7 +71,7 @@ namespace garlato.openyahoo.core
 			}
 			catch(System.ComponentModel.Win32Exception ex)
 			{
-				if (ex.ErrorCode == -2147467259)
+				if (ex.NativeErrorCode == 1155)
 				{
 					throw new GarlaToException("ブラウザを起動することができませんでした。\n拡張子「.html」をブラウザに関連付けしてください。 ",ex);
 				}
@@ -83,6 +84,14 @@ namespace garlato.openyahoo.core
 			{
 				throw new GarlaToException("サービスの開始に失敗しました。",ex);
 			}
+		}
+
+		/// <summary>
+		/// OpenPostの一時ページを削除します。アカウントが平文で書かれているためです。
+		/// </summary>
+		public static void DeletePost()
+		{
+			File.Delete(Path.Combine(Path.GetTempPath(), "OpenYahoo.html"));
 		}
 	}
 }
