@@ -189,8 +189,7 @@ namespace garlato.openyahoo.core
 			}
 			// The cast assumes the registry value was stored as an int (DWORD); any other type
 			// throws.
-			int no =(int)obj;
-			return no;
+			return (int)obj;
 		}
 
 		/// <summary>
