@@ -62,9 +62,9 @@ namespace garlato.openyahoo.core
 			// or incomplete.
 			strm.Close();
 
-			ProcessStartInfo parent = new ProcessStartInfo(tempPath);
+			ProcessStartInfo ps = new ProcessStartInfo(tempPath);
 			Process p = new Process();
-			p.StartInfo = parent;
+			p.StartInfo = ps;
 			try
 			{
 				p.Start();
